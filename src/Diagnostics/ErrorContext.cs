@@ -1,0 +1,53 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace SOLLATRA.LibCore.Diagnostics
+{
+    /// <summary>
+    /// Collects where an error happened, for the dialog's "Contexto" section.
+    /// </summary>
+    public static class ErrorContext
+    {
+        /// <summary>
+        /// Always a new dictionary: machine, user and entry application, then the exception's type,
+        /// Source and Data when ex is given, then context. A later entry wins on the same key, and
+        /// a null key becomes "".
+        /// </summary>
+        public static Dictionary<string, string> Capture(Exception ex, IDictionary context)
+        {
+            var app = Assembly.GetEntryAssembly()?.GetName();
+            var dict = new Dictionary<string, string>
+            {
+                ["Máquina"] = Environment.MachineName,
+                ["Usuário"] = Environment.UserName,
+                ["Aplicação"] = app?.Name,
+                ["Versão"] = app?.Version?.ToString()
+            };
+
+            if (ex != null)
+            {
+                dict["Exceção"] = ex.GetType().FullName;
+                dict["Origem"] = ex.Source;
+                AddEntries(dict, ex.Data);
+            }
+
+            AddEntries(dict, context);
+            return dict;
+        }
+
+        private static void AddEntries(Dictionary<string, string> dict, IDictionary entries)
+        {
+            if (entries == null)
+            {
+                return;
+            }
+
+            foreach (DictionaryEntry de in entries)
+            {
+                dict[de.Key?.ToString() ?? ""] = de.Value?.ToString();
+            }
+        }
+    }
+}
