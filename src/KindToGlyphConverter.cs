@@ -15,7 +15,7 @@ namespace SOLLATRA.LibCore.Messages
            value is NotificationKind k ? k switch
            {
                NotificationKind.Success => "\uE951",
-               NotificationKind.Warning => "\uE946",
+               NotificationKind.Warning => "\uE7BA",
                NotificationKind.Info => "\uE946",
                _ => "\uEA39"
            } : "\uEA39";
