@@ -12,8 +12,8 @@ namespace SOLLATRA.LibCore.Diagnostics
     {
         /// <summary>
         /// Always a new dictionary: machine, user and entry application, then the exception's type,
-        /// Source and Data when ex is given, then context. A later entry wins on the same key, and
-        /// a null key becomes "".
+        /// Source and Data when ex is given. A later entry wins on the same key, and a null key
+        /// becomes "". context is not read here: From applies the caller's entries after these.
         /// </summary>
         public static Dictionary<string, string> Capture(Exception ex, IDictionary context)
         {
@@ -30,24 +30,13 @@ namespace SOLLATRA.LibCore.Diagnostics
             {
                 dict["Exceção"] = ex.GetType().FullName;
                 dict["Origem"] = ex.Source;
-                AddEntries(dict, ex.Data);
+                foreach (DictionaryEntry de in ex.Data)
+                {
+                    dict[de.Key?.ToString() ?? ""] = de.Value?.ToString();
+                }
             }
 
-            AddEntries(dict, context);
             return dict;
-        }
-
-        private static void AddEntries(Dictionary<string, string> dict, IDictionary entries)
-        {
-            if (entries == null)
-            {
-                return;
-            }
-
-            foreach (DictionaryEntry de in entries)
-            {
-                dict[de.Key?.ToString() ?? ""] = de.Value?.ToString();
-            }
         }
     }
 }
