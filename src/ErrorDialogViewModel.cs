@@ -205,10 +205,9 @@ namespace SOLLATRA.LibCore.Messages
             }
 
             // ------------ Contexto ------------
-            var dict = Diagnostics.ErrorContext.Capture(ex, context);
             // Caller entries are applied after the captured ones and overwrite them on the same
             // key. A null key becomes "", so a second null key overwrites the first.
-            vm.Context = dict;
+            vm.Context = Diagnostics.ErrorContext.Capture(ex, context);
 
             if (context != null)
             {
