@@ -1,11 +1,9 @@
+using SOLLATRA.LibCore.Validate;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Linq;
-using System.Runtime;
-using System.Runtime.ExceptionServices;
 using System.Text;
 
 namespace SOLLATRA.LibCore.Messages
@@ -21,7 +19,7 @@ namespace SOLLATRA.LibCore.Messages
         public string ExceptionMessage { get; set; }
         public string StackTrace { get; set; }
 
-        public List<SOLLATRA.LibCore.Validate.ValidationError> ValidationMessages { get; private set; } = new List<SOLLATRA.LibCore.Validate.ValidationError>();
+        public List<ValidationError> ValidationMessages { get; private set; } = new List<ValidationError>();
 
         // Lista dinâmica de inner exceptions + (Message, StackTrace)
         public List<(string Message, string StackTrace)> InnerExceptions { get; private set; } = new();
@@ -103,9 +101,9 @@ namespace SOLLATRA.LibCore.Messages
         /// Null-tolerant, so each of these counts is 0 when ValidationMessages is null.
         /// </summary>
         public bool HasValidationMessages => ValidationMessages?.Count > 0;
-        public int ErrorCount => ValidationMessages?.Count(v => v.Tipo == LibCore.Validate.ValidationMessageType.Error) ?? 0;
-        public int WarningCount => ValidationMessages?.Count(v => v.Tipo == LibCore.Validate.ValidationMessageType.Warning) ?? 0;
-        public int SuccessCount => ValidationMessages?.Count(v => v.Tipo == LibCore.Validate.ValidationMessageType.Success) ?? 0;
+        public int ErrorCount => ValidationMessages?.Count(v => v.Tipo == ValidationMessageType.Error) ?? 0;
+        public int WarningCount => ValidationMessages?.Count(v => v.Tipo == ValidationMessageType.Warning) ?? 0;
+        public int SuccessCount => ValidationMessages?.Count(v => v.Tipo == ValidationMessageType.Success) ?? 0;
 
         public event PropertyChangedEventHandler PropertyChanged;
         private void Notify(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
@@ -114,7 +112,7 @@ namespace SOLLATRA.LibCore.Messages
         /// Both ex and vr are optional. When both are present, the exception decides Summary,
         /// ExpandDetails and the details text, and the validation messages are still listed.
         /// </summary>
-        public static ErrorDialogViewModel From(Exception ex, SOLLATRA.LibCore.Validate.ValidationResult vr, string title, string correlationId, string errorCode, IDictionary context)
+        public static ErrorDialogViewModel From(Exception ex, ValidationResult vr, string title, string correlationId, string errorCode, IDictionary context)
         {
             var vm = new ErrorDialogViewModel
             {
@@ -127,7 +125,7 @@ namespace SOLLATRA.LibCore.Messages
             if (vr != null)
             {
                 // Copied into a new list, so later changes to vr do not reach the dialog.
-                vm.ValidationMessages = vr.Mensagens?.ToList() ?? new List<LibCore.Validate.ValidationError>();
+                vm.ValidationMessages = vr.Mensagens?.ToList() ?? new List<ValidationError>();
                 vm.Notify(nameof(ValidationMessages));
                 vm.Notify(nameof(HasValidationMessages));
                 vm.Notify(nameof(ErrorCount));

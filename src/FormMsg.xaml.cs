@@ -3,7 +3,6 @@ using SOLLATRA.LibCore.Validate;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
