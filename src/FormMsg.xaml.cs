@@ -75,7 +75,7 @@ namespace SOLLATRA.LibCore.Messages
             if (string.IsNullOrWhiteSpace(tech))
             {
                 // fallback
-                var fallback = new System.Text.StringBuilder();
+                var fallback = new StringBuilder();
                 if (!string.IsNullOrWhiteSpace(vm.ExceptionMessage))
                 {
                     fallback.AppendLine("Exceção:");

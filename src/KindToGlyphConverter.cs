@@ -31,10 +31,10 @@ namespace SOLLATRA.LibCore.Messages
     /// </summary>
     public class KindToBrushConverter : IValueConverter
     {
-        public Brush Error { get; set; } = new SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#D32F2F"));
-        public Brush Warn { get; set; } = new SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#F57C00"));
-        public Brush Ok { get; set; } = new SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#388E3C"));
-        public Brush Info { get; set; } = new SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#1976D2"));
+        public Brush Error { get; set; } = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#D32F2F"));
+        public Brush Warn { get; set; } = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#F57C00"));
+        public Brush Ok { get; set; } = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#388E3C"));
+        public Brush Info { get; set; } = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#1976D2"));
 
         public object Convert(object value, Type t, object p, CultureInfo c) =>
             value is NotificationKind k ? k switch
