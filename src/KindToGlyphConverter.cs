@@ -11,7 +11,7 @@ namespace SOLLATRA.LibCore.Messages
     /// </summary>
     public class KindToGlyphConverter : IValueConverter
     {
-        public object Convert(object value, Type t, object p, CultureInfo c) =>
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) =>
            value is NotificationKind k ? k switch
            {
                NotificationKind.Success => "\uE951",
@@ -22,7 +22,7 @@ namespace SOLLATRA.LibCore.Messages
         /// <summary>
         /// Both converters are one-way. ConvertBack leaves the source untouched.
         /// </summary>
-        public object ConvertBack(object v, Type t, object p, CultureInfo c) => Binding.DoNothing;
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => Binding.DoNothing;
     }
 
     /// <summary>
@@ -36,7 +36,7 @@ namespace SOLLATRA.LibCore.Messages
         public Brush Ok { get; set; } = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#388E3C"));
         public Brush Info { get; set; } = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#1976D2"));
 
-        public object Convert(object value, Type t, object p, CultureInfo c) =>
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) =>
             value is NotificationKind k ? k switch
             {
                 NotificationKind.Success => Ok,
@@ -45,7 +45,7 @@ namespace SOLLATRA.LibCore.Messages
                 _ => Error
             } : Error;
 
-        public object ConvertBack(object v, Type t, object p, CultureInfo c) => Binding.DoNothing;
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => Binding.DoNothing;
     }
 
     /// <summary>
